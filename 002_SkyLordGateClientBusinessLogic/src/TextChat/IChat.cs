@@ -1,0 +1,42 @@
+using System.CodeDom.Compiler;
+using System.ServiceModel;
+using SkyLordClientDbInterface;
+
+namespace SkyLordGateClient.BusinessLogic.TextChat
+{
+    [ServiceContract( ConfigurationName = "IChat",
+             SessionMode = SessionMode.Required, 
+	         CallbackContract = typeof( IChatCallback ) )] 
+    [GeneratedCode( "System.ServiceModel", "4.0.0.0" )]
+    public interface IChat
+    {
+        [OperationContract( IsOneWay = true, IsInitiating = false, Action = "http://tempuri.org/IChat/Say" )]  //no need to include  IsTerminating = false,
+        void Say(UserConversationInfo msg);
+
+        [OperationContract( IsOneWay = true, Action = "http://tempuri.org/IChat/Join" )]
+        void Join(UserTabInfo userTab); 
+       
+        [OperationContract( IsOneWay = true, Action = "http://tempuri.org/IChat/SwitchTabs" )]
+        void SwitchTabs(UserTabInfo userTab,int newTab);
+
+        [OperationContract( IsOneWay = true, IsTerminating = false, IsInitiating = false, Action = "http://tempuri.org/IChat/Leave" )]
+        void Leave(UserTabInfo userTab);
+      
+
+    }
+
+    [GeneratedCode( "System.ServiceModel", "4.0.0.0" )]
+    public interface IChatCallback
+    {
+        [OperationContract( IsOneWay = true, Action = "http://tempuri.org/IChat/Receive" )]
+        void Receive(UserTabInfo sender, UserConversationInfo message);
+
+        [OperationContract( IsOneWay = true, Action = "http://tempuri.org/IChat/UserEnter" )]
+        void UserEnter(UserTabInfo userTab);
+
+        [OperationContract( IsOneWay = true, Action = "http://tempuri.org/IChat/UserLeave" )]
+        void UserLeave(UserTabInfo userTab);
+    }
+}//End of namespace
+//End of IChat file
+//End of file
