@@ -1,0 +1,34 @@
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using CameraClient;
+using CameraServer;
+using Xunit;
+
+namespace Tests
+{
+    public class SubscriberTests
+    {
+        [Fact]
+        public async Task ShowsFramesUntilTheServerStops()
+        {
+            VideoService service = new VideoService { IPAddress = "127.0.0.1", TCPPort = 9101 };
+            service.OnStart();
+            PictureBox picBox = new PictureBox();
+            Subscriber subscriber = new Subscriber { IPAddress = "127.0.0.1", Port = 9101 };
+            Task<string> watching = Task.Run(() => subscriber.SuscribeImage(picBox));
+            for (int i = 0; i < 100 && picBox.Image == null; i++)
+                Thread.Sleep(50);
+            service.OnStop();
+            Assert.Equal(64, picBox.Image.Width);
+            Assert.Equal(48, picBox.Image.Height);
+            Assert.Equal("No response from host", await watching);
+        }
+
+        [Fact]
+        public void ReturnsAMessageWithoutAnAddress()
+        {
+            Assert.NotEmpty(new Subscriber().SuscribeImage(new PictureBox()));
+        }
+    }
+}
