@@ -37,6 +37,35 @@ namespace SkyLordGateClient.BusinessLogic.TextChat
         [OperationContract( IsOneWay = true, Action = "http://tempuri.org/IChat/UserLeave" )]
         void UserLeave(UserTabInfo userTab);
     }
+
+    // The duplex proxy; its endpoint comes from the calling program's config, contract "IChat".
+    [GeneratedCode( "System.ServiceModel", "4.0.0.0" )]
+    public class ChatClient : DuplexClientBase<IChat>, IChat
+    {
+        public ChatClient( InstanceContext callbackInstance ) : base( callbackInstance )
+        {
+        }
+
+        public void Say(UserConversationInfo msg)
+        {
+            Channel.Say(msg);
+        }
+
+        public void Join(UserTabInfo userTab)
+        {
+            Channel.Join(userTab);
+        }
+
+        public void SwitchTabs(UserTabInfo userTab, int newTab)
+        {
+            Channel.SwitchTabs(userTab, newTab);
+        }
+
+        public void Leave(UserTabInfo userTab)
+        {
+            Channel.Leave(userTab);
+        }
+    }
 }//End of namespace
 //End of IChat file
 //End of file
