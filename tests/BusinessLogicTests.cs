@@ -62,12 +62,12 @@ namespace Tests
             Assert.NotEmpty(manager.GetVideoDevices());
             PictureBox picBox = new PictureBox();
             Subscriber subscriber = new Subscriber { IPAddress = "127.0.0.1", Port = 9000 };
-            Task<string> watching = Task.Run(() => subscriber.SuscribeImage(picBox));
+            Task<string> watching = Task.Factory.StartNew(() => subscriber.SuscribeImage(picBox), TaskCreationOptions.LongRunning);
             for (int i = 0; i < 100 && picBox.Image == null; i++)
                 Thread.Sleep(50);
             Assert.NotNull(picBox.Image);
             manager.StopVideoService();
-            Assert.Equal("No response from host", await watching);
+            Assert.Equal("No response from host", await watching.ConfigureAwait(false));
             picBox.Image = null;
             Assert.NotEmpty(new Subscriber { IPAddress = "127.0.0.1", Port = 9000 }.SuscribeImage(picBox));
             Assert.Null(picBox.Image);

@@ -16,13 +16,13 @@ namespace Tests
             service.OnStart();
             PictureBox picBox = new PictureBox();
             Subscriber subscriber = new Subscriber { IPAddress = "127.0.0.1", Port = 9101 };
-            Task<string> watching = Task.Run(() => subscriber.SuscribeImage(picBox));
+            Task<string> watching = Task.Factory.StartNew(() => subscriber.SuscribeImage(picBox), TaskCreationOptions.LongRunning);
             for (int i = 0; i < 100 && picBox.Image == null; i++)
                 Thread.Sleep(50);
             service.OnStop();
             Assert.Equal(64, picBox.Image.Width);
             Assert.Equal(48, picBox.Image.Height);
-            Assert.Equal("No response from host", await watching);
+            Assert.Equal("No response from host", await watching.ConfigureAwait(false));
         }
 
         [Fact]
