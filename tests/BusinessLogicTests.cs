@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using CameraClient;
 using SkyLordClientDbInterface;
@@ -57,17 +56,20 @@ namespace Tests
         }
 
         [Fact]
-        public async Task StartsAndStopsTheVideoService()
+        public void StartsAndStopsTheVideoService()
         {
             Assert.NotEmpty(manager.GetVideoDevices());
             PictureBox picBox = new PictureBox();
             Subscriber subscriber = new Subscriber { IPAddress = "127.0.0.1", Port = 9000 };
-            Task<string> watching = Task.Factory.StartNew(() => subscriber.SuscribeImage(picBox), TaskCreationOptions.LongRunning);
+            string result = null;
+            Thread watching = new Thread(() => result = subscriber.SuscribeImage(picBox));
+            watching.Start();
             for (int i = 0; i < 100 && picBox.Image == null; i++)
                 Thread.Sleep(50);
             Assert.NotNull(picBox.Image);
             manager.StopVideoService();
-            Assert.Equal("No response from host", await watching.ConfigureAwait(false));
+            watching.Join();
+            Assert.Equal("No response from host", result);
             picBox.Image = null;
             Assert.NotEmpty(new Subscriber { IPAddress = "127.0.0.1", Port = 9000 }.SuscribeImage(picBox));
             Assert.Null(picBox.Image);

@@ -1,5 +1,4 @@
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using CameraClient;
 using CameraServer;
@@ -10,19 +9,22 @@ namespace Tests
     public class SubscriberTests
     {
         [Fact]
-        public async Task ShowsFramesUntilTheServerStops()
+        public void ShowsFramesUntilTheServerStops()
         {
             VideoService service = new VideoService { IPAddress = "127.0.0.1", TCPPort = 9101 };
             service.OnStart();
             PictureBox picBox = new PictureBox();
             Subscriber subscriber = new Subscriber { IPAddress = "127.0.0.1", Port = 9101 };
-            Task<string> watching = Task.Factory.StartNew(() => subscriber.SuscribeImage(picBox), TaskCreationOptions.LongRunning);
+            string result = null;
+            Thread watching = new Thread(() => result = subscriber.SuscribeImage(picBox));
+            watching.Start();
             for (int i = 0; i < 100 && picBox.Image == null; i++)
                 Thread.Sleep(50);
             service.OnStop();
             Assert.Equal(64, picBox.Image.Width);
             Assert.Equal(48, picBox.Image.Height);
-            Assert.Equal("No response from host", await watching.ConfigureAwait(false));
+            watching.Join();
+            Assert.Equal("No response from host", result);
         }
 
         [Fact]
