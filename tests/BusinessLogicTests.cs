@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using CameraClient;
 using SkyLordClientDbInterface;
@@ -60,16 +59,10 @@ namespace Tests
         {
             Assert.NotEmpty(manager.GetVideoDevices());
             PictureBox picBox = new PictureBox();
-            Subscriber subscriber = new Subscriber { IPAddress = "127.0.0.1", Port = 9000 };
-            string result = null;
-            Thread watching = new Thread(() => result = subscriber.SuscribeImage(picBox));
-            watching.Start();
-            for (int i = 0; i < 100 && picBox.Image == null; i++)
-                Thread.Sleep(50);
+            Func<string> result = SubscriberTests.Watch(9000, picBox);
             Assert.NotNull(picBox.Image);
             manager.StopVideoService();
-            watching.Join();
-            Assert.Equal("No response from host", result);
+            Assert.Equal("No response from host", result());
             picBox.Image = null;
             Assert.NotEmpty(new Subscriber { IPAddress = "127.0.0.1", Port = 9000 }.SuscribeImage(picBox));
             Assert.Null(picBox.Image);

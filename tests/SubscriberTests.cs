@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Windows.Forms;
 using CameraClient;
@@ -14,17 +15,27 @@ namespace Tests
             VideoService service = new VideoService { IPAddress = "127.0.0.1", TCPPort = 9101 };
             service.OnStart();
             PictureBox picBox = new PictureBox();
-            Subscriber subscriber = new Subscriber { IPAddress = "127.0.0.1", Port = 9101 };
-            string result = null;
-            Thread watching = new Thread(() => result = subscriber.SuscribeImage(picBox));
-            watching.Start();
-            for (int i = 0; i < 100 && picBox.Image == null; i++)
-                Thread.Sleep(50);
+            Func<string> result = Watch(9101, picBox);
             service.OnStop();
             Assert.Equal(64, picBox.Image.Width);
             Assert.Equal(48, picBox.Image.Height);
-            watching.Join();
-            Assert.Equal("No response from host", result);
+            Assert.Equal("No response from host", result());
+        }
+
+        // Watches a camera server on loopback on a thread of its own until the first frame; the
+        // function returned waits for SuscribeImage's result.
+        internal static Func<string> Watch(int port, PictureBox picBox)
+        {
+            string result = null;
+            Thread watching = new Thread(() => result = new Subscriber { IPAddress = "127.0.0.1", Port = port }.SuscribeImage(picBox));
+            watching.Start();
+            for (int i = 0; i < 100 && picBox.Image == null; i++)
+                Thread.Sleep(50);
+            return () =>
+            {
+                watching.Join();
+                return result;
+            };
         }
 
         [Fact]
