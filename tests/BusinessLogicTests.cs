@@ -59,7 +59,7 @@ namespace Tests
         {
             Assert.NotEmpty(manager.GetVideoDevices());
             PictureBox picBox = new PictureBox();
-            Func<string> result = SubscriberTests.Watch(9000, picBox);
+            Func<string> result = SubscriberTests.Watch(new Subscriber { IPAddress = "127.0.0.1", Port = 9000 }, picBox);
             Assert.NotNull(picBox.Image);
             manager.StopVideoService();
             Assert.Equal("No response from host", result());

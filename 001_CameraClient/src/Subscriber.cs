@@ -51,6 +51,8 @@ namespace CameraClient
         public string SuscribeImage (PictureBox picBox)
         {
             NetworkStream networkStr = GetImageStream();
+            // an earlier subscription that ended has set this to false
+            isNetworkStrActive = true;
             string str;
             int itemSize,receivedBytes,totalReceivedBytes;
             byte[] itemSizeData = new byte[10];
@@ -62,6 +64,9 @@ namespace CameraClient
                 try
                 {
                     receivedBytes = networkStr.Read(itemSizeData, 0, 10);
+                    // the header may come in more than one piece
+                    for (int read = receivedBytes; read != 0 && receivedBytes < 10; receivedBytes += read)
+                        read = networkStr.Read(itemSizeData, receivedBytes, 10 - receivedBytes);
                     if(receivedBytes != 10)
                     {
                         isNetworkStrActive = false;
@@ -77,7 +82,9 @@ namespace CameraClient
                     }
                     else
                     {
-                        ms.Position = 0;
+                        // a new buffer, as the bitmap shown last is still read from the old one
+                        imageData = new byte[imageData.Length];
+                        ms = new MemoryStream(imageData);
                     }
                     totalReceivedBytes = 0;
                     do
@@ -96,13 +103,21 @@ namespace CameraClient
                     if (isNetworkStrActive)
                     {
                         networkStr.Write(imageData, 0, 1);
+                        Image shown = picBox.Image;
                         picBox.Image = new Bitmap(ms);
+                        shown?.Dispose();
                     }
                 }
                 catch (Exception e)
                 {
                     isNetworkStrActive = false;
                     return e.Message;
+                }
+                finally
+                {
+                    // every return above ends the subscription
+                    if (!isNetworkStrActive)
+                        tcpClient?.Close();
                 }
                 if (!isNetworkStrActive)
                     break;
