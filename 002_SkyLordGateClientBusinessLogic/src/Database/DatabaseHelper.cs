@@ -109,7 +109,12 @@ namespace SkyLordGateClient.BusinessLogic.Database
             int tabIDcurrentTab = -1;
             List<TabInfo> tabInfoList = new List<TabInfo>();
 
-            InterfaceDb.GetTabsForUser(userID, out tabInfoList);
+            string hresult = InterfaceDb.GetTabsForUser(userID, out tabInfoList);
+            // A null list signals failure, as in GetTabNames.
+            if (tabInfoList == null)
+            {
+                throw new Exception(hresult);
+            }
             // Unlike the loops in TextChatHelper, this one stops at the first tab whose name
             // matches.
             for (int i = 0; i < tabInfoList.Count; i++)

@@ -31,7 +31,9 @@ namespace SkyLordGateClient.BusinessLogic.TextChat
               List<TabInfo> tabInfoList = new List<TabInfo>();
 
               //retrieve the tabs for a particular user and find the one with the given name
-              DatabaseHelper.Instance.InterfaceDb.GetTabsForUser(userID, out tabInfoList);
+              string hresult = DatabaseHelper.Instance.InterfaceDb.GetTabsForUser(userID, out tabInfoList);
+              if (tabInfoList == null)
+                  throw new Exception(hresult);
               foreach (TabInfo t in tabInfoList)
               {
                   // The last tab with a matching name wins. If none matches, the default
@@ -51,7 +53,9 @@ namespace SkyLordGateClient.BusinessLogic.TextChat
               List<TabInfo> tabInfoList = new List<TabInfo>();
 
               //retrieve the tabs for a particular user and find the one with the given name
-              DatabaseHelper.Instance.InterfaceDb.GetTabsForUser(userID, out tabInfoList);
+              string hresult = DatabaseHelper.Instance.InterfaceDb.GetTabsForUser(userID, out tabInfoList);
+              if (tabInfoList == null)
+                  throw new Exception(hresult);
               foreach (TabInfo t in tabInfoList)
               {
                   // The last tab with a matching name wins. If none matches, the default
@@ -72,7 +76,9 @@ namespace SkyLordGateClient.BusinessLogic.TextChat
               List<TabInfo> tabInfoList = new List<TabInfo>();
 
               //retrieve the tabs for a particular user and find the old and new tabs
-              DatabaseHelper.Instance.InterfaceDb.GetTabsForUser(userID, out tabInfoList);
+              string hresult = DatabaseHelper.Instance.InterfaceDb.GetTabsForUser(userID, out tabInfoList);
+              if (tabInfoList == null)
+                  throw new Exception(hresult);
               foreach (TabInfo t in tabInfoList)
               {
                   // Because of the else, a tab matching both names counts only as the old tab.
